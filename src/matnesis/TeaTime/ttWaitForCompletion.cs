@@ -12,7 +12,7 @@ namespace matnesis.TeaTime {
         }
 
         public override bool keepWaiting {
-            get { return tt.IsCompleted; }
+            get { return !tt.IsCompleted; }
         }
     }
 }
