@@ -15,6 +15,7 @@ public class GameManager : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
+        CheckRegistry();
         // Relies on FadeScreen.Awake having set Instance. Unity runs Awake on scene objects before
         // any Start.
         FadeScreen.Instance.FadeOutFromStart();
