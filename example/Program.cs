@@ -26,9 +26,10 @@ public static class Program {
             bool parsed = words.Length > 0 && int.TryParse(words[0], out frames) && frames >= 0;
             for (int i = 1; parsed && i < words.Length; i++) {
                 string[] pair = words[i].Split('=');
+                float value = 1;
                 parsed = pair.Length == 1 ? Array.IndexOf(buttons, pair[0]) >= 0 : pair.Length == 2
-                    && Array.IndexOf(axes, pair[0]) >= 0 && float.TryParse(pair[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value);
-                values[pair[0]] = pair.Length == 2 && parsed ? float.Parse(pair[1], CultureInfo.InvariantCulture) : 1;
+                    && Array.IndexOf(axes, pair[0]) >= 0 && float.TryParse(pair[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                values[pair[0]] = value;
             }
             if (!parsed) {
                 Console.WriteLine("not read: " + line);
