@@ -10,8 +10,8 @@ using UnityEngine.SceneManagement;
 /// that input on Rewired player 0 for N frames, all else released, and prints the state.
 /// </summary>
 public static class Program {
-    private static readonly string[] axes = { "Horizontal", "Vertical", "MHorizontal", "MVertical" };
-    private static readonly string[] buttons = { "Run", "Jump", "Activate", "MActivate", "Camouflage" };
+    public static readonly string[] axes = { "Horizontal", "Vertical", "MHorizontal", "MVertical" };
+    public static readonly string[] buttons = { "Run", "Jump", "Activate", "MActivate", "Camouflage" };
 
     public static void Main() {
         SceneManager.sceneLoaded += Level.OnSceneLoaded;

@@ -28,10 +28,10 @@ public class GameTests {
     /// Holds these axes and buttons, all else released.
     /// </summary>
     private void Hold(params (string name, float value)[] held) {
-        foreach (string axis in new[] { "Horizontal", "Vertical", "MHorizontal", "MVertical" }) {
+        foreach (string axis in Program.axes) {
             input.SetAxis(axis, held.FirstOrDefault(h => h.name == axis).value);
         }
-        foreach (string button in new[] { "Run", "Jump", "Activate", "MActivate", "Camouflage" }) {
+        foreach (string button in Program.buttons) {
             input.SetButton(button, held.Any(h => h.name == button));
         }
     }
