@@ -34,7 +34,6 @@ public static class Level {
         player = body.AddComponent<PlayerActor>();
         player.walkSpeed = 4;
         player.runSpeed = 8;
-        player.groundDistance = 1.1f;
         player.whatIsGround = groundMask;
         player.anim = body.AddComponent<Animator>();
 
@@ -55,7 +54,6 @@ public static class Level {
         pet.render = mascot.AddComponent<MeshRenderer>();
         pet.jumpWithMain = true;
         pet.whatIsGround = groundMask;
-        pet.groundDistance = 1.1f;
         MascotMinimap minimap = mascot.AddComponent<MascotMinimap>();
         minimap.mainCamera = camera.AddComponent<Camera>();
         minimap.minimapObj = marker = new GameObject("Marker");

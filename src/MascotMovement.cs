@@ -65,7 +65,7 @@ public class MascotMovement : MonoBehaviour {
         CheckGroundStatus();
 
         /// Esto es para que el mascot siga a la vaca si no lo manejo por X segundos (waitUntilFollow)
-        if (targetDistance.sqrMagnitude > closeDistance && !input.IsMovingMascot()) {
+        if (targetDistance.sqrMagnitude > closeDistance * closeDistance && !input.IsMovingMascot()) {
             // After the pet was steered, it waits waitUntilFollow seconds before following again.
             // Touching the pet stick during that wait stops the countdown.
             if (wasMoving) {
@@ -86,7 +86,7 @@ public class MascotMovement : MonoBehaviour {
             } else {
                 manualControl = false;
             }
-        } else if (targetDistance.sqrMagnitude <= closeDistance || input.IsMovingMascot()) {
+        } else if (targetDistance.sqrMagnitude <= closeDistance * closeDistance || input.IsMovingMascot()) {
             manualControl = true;
             // The agent is only enabled while grounded, and ResetPath needs an active agent.
             if (isGrounded) {
@@ -151,14 +151,13 @@ public class MascotMovement : MonoBehaviour {
     }
 
     /// <summary>
-    /// The ray starts one unit above the pivot and reaches groundDistance down. With .1 it only
-    /// tests 1.0 to 0.9 units above the pivot.
+    /// The ray starts one unit above the pivot and reaches groundDistance below it.
     /// </summary>
     private void CheckGroundStatus() {
         // Chequeo si está en contacto con el suelo.
-        Debug.DrawRay(transform.position + Vector3.up, Vector3.down * groundDistance, Color.red);
+        Debug.DrawRay(transform.position + Vector3.up, Vector3.down * (1f + groundDistance), Color.red);
         RaycastHit hitInfo;
-        if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hitInfo, groundDistance, whatIsGround)) {
+        if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hitInfo, 1f + groundDistance, whatIsGround)) {
             isGrounded = true;
             groundNormal = hitInfo.normal;
 
@@ -198,7 +197,7 @@ public class MascotMovement : MonoBehaviour {
 
     private void OnTriggerStay(Collider other) {
         if (other.gameObject.CompareTag("Camouflage")) {
-            if (input.invisible) {
+            if (input.invisible && invisibleDuration > 0f) {
                 // Alpha .2 makes the pet faint only if its shader uses alpha.
                 render.material.color = new Color(meshColor.r, meshColor.g, meshColor.b, .2f);
                 currInvisible = true;

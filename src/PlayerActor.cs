@@ -13,7 +13,7 @@ public class PlayerActor : MonoBehaviour {
     public Animator anim;
 
     private float speed, turnAmount, targetRotation, turnSmoothVelocity;
-    private bool isGrounded;
+    private bool isGrounded, jumpPressed;
     private Vector3 move, localRelative, groundNormal;
 
     public ItemActivator itemToActivate;
@@ -38,8 +38,8 @@ public class PlayerActor : MonoBehaviour {
         // Run follows the button even when standing still.
         anim.SetBool("Run", input.isRunning);
 
-        /// Si no está en contacto con el suelo aplica gravedad fake.
-        CheckGroundStatus();
+        // The press is kept for the next physics step, which may not run in this frame.
+        jumpPressed |= input.hasJumped;
 
         /// Si tiene un item a mano y activa el botón correspondiente, le hace la acción.
         if (itemToActivate != null && input.doActivation && !itemToActivate.active) {
@@ -52,6 +52,8 @@ public class PlayerActor : MonoBehaviour {
     }
 
     private void FixedUpdate() {
+        /// Si no está en contacto con el suelo aplica gravedad fake.
+        CheckGroundStatus();
         // Velocity is written in FixedUpdate, using speed chosen in the last Update.
         move = input.movement * speed;
         // Keeps the vertical speed so gravity and jumps are not overwritten by walking.
@@ -68,18 +70,19 @@ public class PlayerActor : MonoBehaviour {
         // persist.
         rbody.velocity = move;
 
-        // Jumping needs both the button press and the grounded check from Update.
-        if (input.hasJumped && isGrounded) {
+        // Jumping needs both a press since the last physics step and the grounded check.
+        if (jumpPressed && isGrounded) {
             move.y = jumpPower;
             rbody.velocity = move;
         }
+        jumpPressed = false;
     }
 
     private void CheckGroundStatus() {
         // Chequeo si está en contacto con el suelo.
         RaycastHit hitInfo;
-        // Same ray as the pet: it only covers 1.0 down to 1 - groundDistance above the pivot.
-        if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hitInfo, groundDistance, whatIsGround)) {
+        // Same ray as the pet: from 1.0 above the pivot down to groundDistance below it.
+        if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hitInfo, 1f + groundDistance, whatIsGround)) {
             isGrounded = true;
             groundNormal = hitInfo.normal;
         } else {

@@ -159,10 +159,10 @@ public class GameTests {
     public void PetFollowsIsSteeredAndFollowsAgainAfterItsDelay() {
         Load("Nivel1");
         Engine.Run(2);
-        Put(Level.player, 6, 0);
+        Put(Level.player, 14, 0);
         Engine.Run(150);
         float close = Level.pet.closeDistance;
-        Assert.True((Level.player.transform.position - Level.pet.transform.position).sqrMagnitude <= close);
+        Assert.True((Level.player.transform.position - Level.pet.transform.position).magnitude <= close);
         Hold(("MVertical", -1));
         Engine.Run(60);
         Vector3 steered = Level.pet.transform.position;
@@ -171,7 +171,7 @@ public class GameTests {
         Engine.Run(90);
         Assert.Equal(steered, Level.pet.transform.position);
         Engine.Run(150);
-        Assert.True((Level.player.transform.position - Level.pet.transform.position).sqrMagnitude <= close);
+        Assert.True((Level.player.transform.position - Level.pet.transform.position).magnitude <= close);
     }
 
     [Fact]
