@@ -54,7 +54,7 @@ public class BasicEnemy : MonoBehaviour
                 // allows 80 either side.
                 Debug.DrawRay(transform.position + (Vector3.up / 2), transform.TransformDirection(Vector3.forward + (Vector3.right * (fieldOfView / 100))) * rayDistance, Color.red);
 
-                Collider[] enemies = Physics.OverlapSphere(transform.position, rayDistance, (int)radiusAllowedLayers);
+                Collider[] enemies = Physics.OverlapSphere(transform.position, rayDistance, radiusAllowedLayers);
                 for (int i = 0; i < enemies.Length; i++)
                 {
                     // Skips this enemy's own collider.
