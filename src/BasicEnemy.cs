@@ -62,19 +62,19 @@ public class BasicEnemy : MonoBehaviour
                     {
                         Vector3 enemyVector = enemies[i].transform.position - transform.position;
                         // Unsigned angle (0–180), so the cone reaches fieldOfView on both sides.
-                        float angleVss = Vector3.Angle(enemyVector, transform.forward);
+                        float angle = Vector3.Angle(enemyVector, transform.forward);
 
-                        if (angleVss < fieldOfView)
+                        if (angle < fieldOfView)
                         {
-                            PlayerActor hola = enemies[i].GetComponent<PlayerActor>();
-                            MascotMovement hola2 = enemies[i].GetComponent<MascotMovement>();
+                            PlayerActor playerActor = enemies[i].GetComponent<PlayerActor>();
+                            MascotMovement mascot = enemies[i].GetComponent<MascotMovement>();
 
                             // The player takes priority when a collider has both components.
-                            if (hola)
+                            if (playerActor)
                             {
                                 Debug.Log("KILLLLLL");
                             } 
-                            else if (hola2)
+                            else if (mascot)
                             {
                                 Debug.Log("Follow");
                             }
