@@ -7,14 +7,14 @@ public class MascotMinimap : MonoBehaviour {
     public Camera mainCamera;
     public GameObject minimapObj;
 
-    private Vector3 viewPortLimit, currPosition;
+    private Vector3 viewportPoint, currPosition;
 
     private void Update() {
-        viewPortLimit = mainCamera.WorldToViewportPoint(transform.position);
+        viewportPoint = mainCamera.WorldToViewportPoint(transform.position);
         // The top limit is 0.6, not 1, so the upper 40% counts as off screen; e.g. viewport y 0.7
         // shows the marker.
-        if (viewPortLimit.x < 0 || viewPortLimit.x > 1 ||
-            viewPortLimit.y < 0 || viewPortLimit.y > .6f) {
+        if (viewportPoint.x < 0 || viewportPoint.x > 1 ||
+            viewportPoint.y < 0 || viewportPoint.y > .6f) {
             minimapObj.SetActive(true);
         }
         else {
